@@ -86,6 +86,7 @@ namespace PathUrlSharePoint_Launcher {
 
             //button
             this.TaskbarItemInfo = new TaskbarItemInfo();
+            ShowInTaskbar = App.appSettings.ShwoInTaskbar;
 
             CreateLocalMessengerList();
             CreateLocalMessagingAppContextMenu();
@@ -649,7 +650,7 @@ namespace PathUrlSharePoint_Launcher {
         /// Side buttons use a smaller icon. For example, LaunchSize 32 gives 18, and unlisted sizes
         /// give 16.
         /// </summary>
-        private double getImgWidth(Boolean isSubButton = false) {
+        private double getImgWidth(bool isSubButton = false) {
             if (!isSubButton) {
                 return App.appSettings.LaunchSize;
             }
@@ -727,8 +728,8 @@ namespace PathUrlSharePoint_Launcher {
 
         public class LaunchInfo {
             public PathInfo.PathInfoInfo pii;
-            public Boolean clipboard;
-            public LaunchInfo(PathInfo pi, int FileFolder, int SharePoint, Boolean spOtherButton, Boolean clipboard = false) {
+            public bool clipboard;
+            public LaunchInfo(PathInfo pi, int FileFolder, int SharePoint, bool spOtherButton, bool clipboard = false) {
                 pii = new PathInfo.PathInfoInfo(ref pi, FileFolder, SharePoint, spOtherButton);
                 this.clipboard = clipboard;
             }
@@ -737,7 +738,7 @@ namespace PathUrlSharePoint_Launcher {
         public Button newImageTextButton(PathInfo pi) {
             int FileFolder = 2;
             int SharePoint = App.appSettings.SharePoint;
-            Boolean spOtherButton = false;
+            bool spOtherButton = false;
 
             var li = new LaunchInfo(pi, FileFolder, SharePoint, spOtherButton);
 
@@ -787,7 +788,7 @@ namespace PathUrlSharePoint_Launcher {
             return btn;
         }
 
-        public Button newImageButton(PathInfo pi, int FileFolder, int SharePoint, Boolean spOtherButton = false) {
+        public Button newImageButton(PathInfo pi, int FileFolder, int SharePoint, bool spOtherButton = false) {
             var li = new LaunchInfo(pi, FileFolder, SharePoint, spOtherButton);
 
             var btn = new Button();
@@ -807,7 +808,7 @@ namespace PathUrlSharePoint_Launcher {
             return btn;
         }
 
-        private Object getIconImage(ref LaunchInfo li, int FileFolder, int SharePoint, Boolean spOtherButton) {
+        private Object getIconImage(ref LaunchInfo li, int FileFolder, int SharePoint, bool spOtherButton) {
             var icon = new Image();
             icon.Width = icon.Height = getImgWidth(spOtherButton);
             icon.Source = li.pii.ico;
@@ -1030,7 +1031,7 @@ namespace PathUrlSharePoint_Launcher {
             sps.Clear();
             // piCur is set per entry so an exception while building a row is logged with that
             // entry's path.
-            foreach (var pi in PathInfo.listPathInfo.Values) {
+            foreach (PathInfo pi in PathInfo.listPathInfo.Values) {
                 PathInfo.piCur = pi;
 
                 StackPanel sp = new StackPanel();
@@ -1231,7 +1232,7 @@ namespace PathUrlSharePoint_Launcher {
                 }
                 else if (isFileDropList) {
                     // The previous text is kept and each converted file line is added after it.
-                    foreach (var pi in PathInfo.listPathInfo.Values) {
+                    foreach (PathInfo pi in PathInfo.listPathInfo.Values) {
                         PathInfo.piCur = pi;
                         // Each dropped file becomes its own CRLF-terminated line, appended after
                         // the previously stored text.
@@ -1259,7 +1260,22 @@ namespace PathUrlSharePoint_Launcher {
             convertClipboard(messenger);
         }
 
+        [ComImport, Guid("12337d35-94c6-48a0-bce7-6a9c69d4d600"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+        private interface IApplicationDestinations {
+            void SetAppID([MarshalAs(UnmanagedType.LPWStr)] string pszAppID);
+            void RemoveDestination([MarshalAs(UnmanagedType.IUnknown)] object punk);
+            void RemoveAllDestinations();
+        }
+
+        [ComImport, Guid("86c14003-4d6b-4ef3-a7b4-0506663b2e68")]
+        private class ApplicationDestinations {
+        }
+
+        /// <summary>
+        /// Removes the recent items that execPath adds to the jump list.
+        /// </summary>
         public void ClearRecentJumpTask_Click(object sender, EventArgs e) {
+            ((IApplicationDestinations)new ApplicationDestinations()).RemoveAllDestinations();
         }
         #endregion
 

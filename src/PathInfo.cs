@@ -457,8 +457,8 @@ namespace PathUrlSharePoint_Launcher
 				}
 				return tp;
 			} else if (".url" == ext || ".website" == ext) {
-				var ini = new IniFile8.IniFileReader(path);
-				return ini.ReadString("InternetShortcut", "URL", "");
+				var ini = new IniFile(path);
+				return ini.GetValue("InternetShortcut", "URL", "");
 			}
 			return path;
 
@@ -539,11 +539,11 @@ namespace PathUrlSharePoint_Launcher
 		public static int SharePoint = 1;
 		public static int LinkDescription = 1;
 		/// <summary>
-		/// Scheme list built from the protocols registered for the current user, plus "file". This
-		/// runs once, in the static initialiser, so protocols registered later are not recognised
-		/// until restart.
+		/// Scheme list built from the protocols registered for the current user, plus "file", matched
+		/// only where "://" follows. This runs once, in the static initialiser, so protocols
+		/// registered later are not recognised until restart.
 		/// </summary>
-		public static Regex reXtp = new Regex($@"({string.Join("|", EnumUrlProtocols().Append("file"))}://)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		public static Regex reXtp = new Regex($@"({string.Join("|", EnumUrlProtocols().Append("file"))})(?=://)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 		public override bool Equals(object obj) {
 			var other = obj as PathInfo;

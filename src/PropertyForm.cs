@@ -112,7 +112,7 @@ namespace PathUrlSharePoint_Launcher
                     break;
                 case "UrlDecode":
                 case "LinkDescription":
-                case "TargeClipboardBoth":
+                case "TargetClipboardBoth":
                 case "SharePoint":
                 case "SharePointClipboardBoth":
                     // Clearing the cached clipboard text makes the next clipboard check treat the
