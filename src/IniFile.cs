@@ -31,9 +31,9 @@ namespace PathUrlSharePoint_Launcher
             set
             {
                 var lines = ReadLines();
-                int start = FindSection(lines, section, out int end);
                 if (key == null)
                 {
+                    int start = FindSection(lines, section, out int end);
                     if (start >= 0)
                     {
                         lines.RemoveRange(start - 1, end - start + 1);
@@ -41,11 +41,7 @@ namespace PathUrlSharePoint_Launcher
                 }
                 else
                 {
-                    if (start < 0)
-                    {
-                        lines.Add("[" + section + "]");
-                        start = end = lines.Count;
-                    }
+                    int start = FindOrAddSection(lines, section, out int end);
                     int at = FindKey(lines, start, end, key);
                     if (at < 0)
                     {
@@ -98,12 +94,7 @@ namespace PathUrlSharePoint_Launcher
         public void WritePrivateProfileSection(string section, string[] sectionLines)
         {
             var lines = ReadLines();
-            int start = FindSection(lines, section, out int end);
-            if (start < 0)
-            {
-                lines.Add("[" + section + "]");
-                start = end = lines.Count;
-            }
+            int start = FindOrAddSection(lines, section, out int end);
             lines.RemoveRange(start, end - start);
             lines.InsertRange(start, sectionLines);
             Save(lines);
@@ -153,6 +144,17 @@ namespace PathUrlSharePoint_Launcher
                 end--;
             }
             return header < 0 ? -1 : header + 1;
+        }
+
+        private static int FindOrAddSection(List<string> lines, string section, out int end)
+        {
+            int start = FindSection(lines, section, out end);
+            if (start < 0)
+            {
+                lines.Add("[" + section + "]");
+                start = end = lines.Count;
+            }
+            return start;
         }
 
         private static int FindKey(List<string> lines, int start, int end, string key)
