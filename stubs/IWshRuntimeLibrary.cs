@@ -58,11 +58,14 @@ namespace IWshRuntimeLibrary
                 if ((flags & flag) != 0)
                 {
                     int length = BitConverter.ToUInt16(b, pos) * ((flags & IsUnicode) != 0 ? 2 : 1);
-                    iconFile = encoding.GetString(b, pos + 2, length);
+                    if (flag == HasIconLocation)
+                    {
+                        iconFile = encoding.GetString(b, pos + 2, length);
+                    }
                     pos += 2 + length;
                 }
             }
-            IconLocation = ((flags & HasIconLocation) != 0 ? iconFile : string.Empty) + "," + BitConverter.ToInt32(b, 0x38);
+            IconLocation = iconFile + "," + BitConverter.ToInt32(b, 0x38);
 
             // Without link info, the target stands in the environment-variable block among the extra
             // data blocks (its Unicode form follows 260 bytes of ANSI).
