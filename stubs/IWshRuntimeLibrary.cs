@@ -85,22 +85,28 @@ namespace IWshRuntimeLibrary
         {
             bool unicode = BitConverter.ToInt32(b, info + 4) >= 0x24;
             uint infoFlags = BitConverter.ToUInt32(b, info + 8);
-            string suffix = unicode ? CString(b, info + BitConverter.ToInt32(b, info + 0x20), Encoding.Unicode)
-                                    : CString(b, info + BitConverter.ToInt32(b, info + 0x18), Encoding.Default);
+            string suffix = OffsetString(b, info, unicode, 0x18, 0x20);
             if ((infoFlags & 1) != 0)
             {
-                return (unicode ? CString(b, info + BitConverter.ToInt32(b, info + 0x1C), Encoding.Unicode)
-                                : CString(b, info + BitConverter.ToInt32(b, info + 0x10), Encoding.Default)) + suffix;
+                return OffsetString(b, info, unicode, 0x10, 0x1C) + suffix;
             }
             if ((infoFlags & 2) != 0)
             {
                 int link = info + BitConverter.ToInt32(b, info + 0x14);
-                int nameOffset = BitConverter.ToInt32(b, link + 8);
-                string share = nameOffset > 0x14 ? CString(b, link + BitConverter.ToInt32(b, link + 0x14), Encoding.Unicode)
-                                                 : CString(b, link + nameOffset, Encoding.Default);
+                string share = OffsetString(b, link, BitConverter.ToInt32(b, link + 8) > 0x14, 0x08, 0x14);
                 return suffix.Length == 0 ? share : share + "\\" + suffix;
             }
             return string.Empty;
+        }
+
+        /// <summary>
+        /// The string at start plus the offset that stands at start + ansiField, or at start +
+        /// unicodeField for the Unicode form.
+        /// </summary>
+        private static string OffsetString(byte[] b, int start, bool unicode, int ansiField, int unicodeField)
+        {
+            return unicode ? CString(b, start + BitConverter.ToInt32(b, start + unicodeField), Encoding.Unicode)
+                           : CString(b, start + BitConverter.ToInt32(b, start + ansiField), Encoding.Default);
         }
 
         /// <summary>
