@@ -121,7 +121,7 @@ namespace PathUrlSharePoint_Launcher
             {
                 if (lang == c1)
                     Language = lang;
-                else if (lang == c2)
+                else if (lang == c2 && Language != c1)
                     Language = lang;
             }
 
@@ -145,9 +145,31 @@ namespace PathUrlSharePoint_Launcher
             return App.Language;
         }
 
+        [ThreadStatic]
+        private static bool showingException;
+
+        /// <summary>
+        /// An exception thrown while one is shown is neither shown nor let out of the handler, since
+        /// either would raise this event again without end.
+        /// </summary>
         private void CurrentDomain_FirstChanceException(object sender, FirstChanceExceptionEventArgs e)
         {
-            PathUrlSharePoint_Launcher.MainWindow.ShowExceptionBalloonTip(e.Exception, System.Windows.Forms.ToolTipIcon.Error, null);
+            if (showingException)
+            {
+                return;
+            }
+            showingException = true;
+            try
+            {
+                PathUrlSharePoint_Launcher.MainWindow.ShowExceptionBalloonTip(e.Exception, System.Windows.Forms.ToolTipIcon.Error, null);
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                showingException = false;
+            }
         }
 
         private void Application_Startup(object sender, StartupEventArgs e)

@@ -106,6 +106,7 @@ namespace PathUrlSharePoint_Launcher {
             try {
                 File.AppendAllText(logPathName, log + "\n-------------------\n");
             } catch (IOException) { }// Directory does not exist
+            catch (UnauthorizedAccessException) { }// Folder not writable
             return log;
         }
 
@@ -385,7 +386,7 @@ namespace PathUrlSharePoint_Launcher {
             }
 
             IntPtr lThisPointer = new WindowInteropHelper(Application.Current.MainWindow).Handle;
-            Graphics graph = Graphics.FromHwnd(lThisPointer);
+            using Graphics graph = Graphics.FromHwnd(lThisPointer);
             // Working-area coordinates are device pixels, but WPF Left/Top are 96-dpi units. For
             // example, at 144 dpi a Right of 1920 becomes 1920 / 1.5 = 1280, and the window's
             // Width is subtracted from that.
@@ -608,12 +609,12 @@ namespace PathUrlSharePoint_Launcher {
                     foreach (var client in clients.GetSubKeyNames()) {
                         var bm = new Browser();
 
-                        var subkey = clients.OpenSubKey(client);
+                        using var subkey = clients.OpenSubKey(client);
                         bm.Name = (string)subkey.GetValue(null);
-                        var subkey2 = subkey.OpenSubKey(@"shell\open\command");
-                        // The registered command is stored quoted, so the quotes are trimmed to
-                        // get a usable file path.
-                        bm.Path = subkey2.GetValue(null).ToString().Trim('"');
+                        using var subkey2 = subkey.OpenSubKey(@"shell\open\command");
+                        // The registered command is stored quoted, so the quotes are trimmed and
+                        // any arguments after the closing one are dropped to get a usable file path.
+                        bm.Path = subkey2.GetValue(null).ToString().Trim('"').SubstringBefore('"');
                         if (bm.Path != null) {
                             bm.Version = FileVersionInfo.GetVersionInfo(bm.Path).FileVersion;
                             bm.IconImage = new Image();
@@ -624,6 +625,7 @@ namespace PathUrlSharePoint_Launcher {
                         }
                         _browserList.Add(bm);
                     }
+                    clients.Close();
                 }
             }
             catch {
@@ -1192,6 +1194,8 @@ namespace PathUrlSharePoint_Launcher {
                 if (isText) {
                     cvText = PathInfo.reMailQuotationMark.Replace(cbText, "${pre}${post}");
                     cvText = PathInfo.reMailAdr.Replace(cvText, string.Empty);
+                    // The same text that the matches were taken from, so each key is found.
+                    cvText = PathInfo.reLineFeed.Replace(cvText, string.Empty);
 
                     // Replaces matches from the last to the first. Each replacement can change the
                     // text length, so working backwards keeps the Index of the earlier matches

@@ -148,7 +148,7 @@ namespace PathUrlSharePoint_Launcher
 							// Picks the shortest name without a dot, or any name that contains
 							// ".AssocFile." or "Windows.". The final pick is only used if it
 							// passes the same test.
-							if (v.Length > vn.Length && v.IndexOf('.') < 0 || v.IndexOf(".AssocFile.") > 0 || v.IndexOf("Windows.") >= 0) {
+							if (v.Length > vn.Length && vn.IndexOf('.') < 0 || vn.IndexOf(".AssocFile.") > 0 || vn.IndexOf("Windows.") >= 0) {
 								v = vn;
 							}
 						}
@@ -215,8 +215,11 @@ namespace PathUrlSharePoint_Launcher
 		public static string GetPathToDefaultBrowser(string protocol = "http") {
 			string urlAssociations = $@"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\{protocol}\UserChoice";
 			using (var userKey = Registry.CurrentUser.OpenSubKey(urlAssociations, false)) {
-				// Throws if no user choice exists for the protocol. The command's first quoted
-				// part is taken as the browser path.
+				// Without a user choice for the protocol there is no browser path. The command's
+				// first quoted part is taken as the browser path.
+				if (userKey == null) {
+					return string.Empty;
+				}
 				var progId = userKey.GetValue("ProgId").ToString();
 
 				using (var shellKey = Registry.ClassesRoot.OpenSubKey($@"{progId}\shell\open\command", false)) {
@@ -224,7 +227,7 @@ namespace PathUrlSharePoint_Launcher
 					var ret = reg.Match(browserPath);
 					// Microsoft.MicrosoftEdge_8wekyb3d8bbwe!HTTP  MSEdgeMHT
 					// %SystemRoot%\system32\LaunchWinApp.exe "shell:AppsFolder\Microsoft.MicrosoftEdge_8wekyb3d8bbwe!MicrosoftEdge" "%1"
-					if (ret.Success && ret.Value.Equals(Environment.ExpandEnvironmentVariables(@"%SystemRoot%\system32\LaunchWinApp.exe"))) {
+					if (Environment.ExpandEnvironmentVariables(browserPath).TrimStart('"').StartsWith(Environment.ExpandEnvironmentVariables(@"%SystemRoot%\system32\LaunchWinApp.exe"), StringComparison.OrdinalIgnoreCase)) {
 						using (var appKey = Registry.ClassesRoot.OpenSubKey($@"{progId}\Application", false)) {
 							var model = (string)appKey.GetValue("AppUserModelID");
 							return $@"{Environment.ExpandEnvironmentVariables(@"%SystemRoot%\SystemApps\")}{model.Replace('!', '\\')}.exe";
@@ -285,6 +288,8 @@ namespace PathUrlSharePoint_Launcher
 			ExtractIconEx(path, iconIndex, out large, out small, 1);
 			// If either size is missing, both are replaced by icon 11 from imageres.dll.
 			if (large == IntPtr.Zero || small == IntPtr.Zero) {
+				DestroyIcon(large);
+				DestroyIcon(small);
 				ExtractIconEx(Environment.ExpandEnvironmentVariables(@"%SystemRoot%\system32\imageres.dll"), 11, out large, out small, 1);
 			}
 
@@ -323,7 +328,7 @@ namespace PathUrlSharePoint_Launcher
 
 		public static ImageSource GetFileIconFromSHGetFileInfo(string path) {
 			var ext = GetLowerExtension(path);
-			if (".lnk" == ext || ".url" == ext || ".website" == ext) {
+			if (".lnk" == ext) {
 				WshShell shell = new WshShell();
 				var sc = (IWshShortcut)shell.CreateShortcut(path);
 				var tp = sc.TargetPath;
@@ -360,9 +365,11 @@ namespace PathUrlSharePoint_Launcher
 					SHGFI_ICON);
 			}
 			if (ret != IntPtr.Zero) {
-				return Imaging.CreateBitmapSourceFromHIcon(
+				var image = Imaging.CreateBitmapSourceFromHIcon(
 					  shfi.hIcon,
 					  Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+				DestroyIcon(shfi.hIcon);
+				return image;
 			}
 			return null;
 		}
@@ -433,7 +440,7 @@ namespace PathUrlSharePoint_Launcher
 
 		public static string _GetTargetPath(string path) {
 			string ext = GetLowerExtension(path);
-			if (".lnk" == ext || ".url" == ext || ".website" == ext) {
+			if (".lnk" == ext) {
 				WshShell shell = new WshShell();
 				var sc = (IWshShortcut)shell.CreateShortcut(path);
 				var tp = Environment.ExpandEnvironmentVariables(sc.TargetPath);
@@ -441,6 +448,8 @@ namespace PathUrlSharePoint_Launcher
 					tp = tp.Replace("Program Files (x86)", "Program Files");
 				}
 				return tp;
+			} else if (".url" == ext || ".website" == ext) {
+				return new IniFile(path).GetValue("InternetShortcut", "URL", "");
 			}
 			return path;
 		}
@@ -590,7 +599,7 @@ namespace PathUrlSharePoint_Launcher
 		/// lookahead stops the join when the next line itself starts a new path or address.
 		/// </summary>
 		public static Regex reMailQuotationMark = new Regex($@"(?<pre>.)(?:\s?\r?\n(?:>\s)+)+(?<post>(?!{repPathUrl}).)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline);
-		public static Regex reMailAdr = new Regex(@"(e-?mail\:)?([a-z0-9]\.)+[a-z0-9]+@([a-z0-9]\.)+[a-z0-9]+", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		public static Regex reMailAdr = new Regex(@"(e-?mail\:)?([a-z0-9]+\.)+[a-z0-9]+@([a-z0-9]+\.)+[a-z0-9]+", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		public static Regex reLineFeed = new Regex(@"(?<!\r)\n", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		public static Regex reQuoted = new Regex("[<\"].*[>\"]", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		/// <summary>
@@ -802,10 +811,9 @@ namespace PathUrlSharePoint_Launcher
 
 			MatchCollection mSharePoint = null;
 
-			var tt = App.appSettings.listSharePointServers;
-			// This inserts into the shared settings list every time a PathInfo is built, so the
-			// online entry is added again on each construction. The loop stops at the first server
-			// that matches, so the online entry is always tried first.
+			var tt = new List<SharePointServer>(App.appSettings.listSharePointServers);
+			// The online entry goes into a copy, so the settings list stays as it is. The loop
+			// stops at the first server that matches, so the online entry is always tried first.
 			tt.Insert(0, SharePointServer.spServerOnline);  // オンラインを、先頭におく・・・
 			SharePointServer spServer = null;
 			foreach (var sv in tt) {

@@ -11,7 +11,7 @@ namespace PathUrlSharePoint_Launcher
 
         public static string SubstringBefore(this string s, string delimiter, string replace = "")
         {
-            return s.SubstringBeforeIndex(s.IndexOf(delimiter) + 1, replace);
+            return s.SubstringBeforeIndex(s.IndexOf(delimiter), replace);
         }
 
         public static string SubstringBeforeAny(this string s, string anyOf, string replace = "")
@@ -36,7 +36,8 @@ namespace PathUrlSharePoint_Launcher
 
         public static string SubstringAfter(this string s, string delimiter, string replace = "")
         {
-            return s.SubstringAfterIndex(s.IndexOf(delimiter) + 1, replace);
+            int idx = s.IndexOf(delimiter);
+            return s.SubstringAfterIndex(idx < 0 ? idx : idx + delimiter.Length - 1, replace);
         }
 
         public static string SubstringAfterAny(this string s, string anyOf, string replace = "")

@@ -20,5 +20,15 @@ public class StringExtensionsTests
         Assert.Equal("abc", "abc".SubstringBeforeIndex(3));
         Assert.Equal("https://x/a", "https://x/a b".SubstringBeforeAny(" "));
         Assert.Equal("ja", "ja-JP".SubstringBeforeAny("-"));
+        Assert.Equal("abc", "abc".SubstringBefore("=>"));
+        Assert.Equal("abc", "abc".SubstringAfter("=>"));
+    }
+
+    [Fact]
+    public void StringDelimiterIsCutOutWhole()
+    {
+        Assert.Equal("a", "a=>b".SubstringBefore("=>"));
+        Assert.Equal("b", "a=>b".SubstringAfter("=>"));
+        Assert.Equal("b", "a=b".SubstringAfter("="));
     }
 }
