@@ -117,6 +117,8 @@ namespace PathUrlSharePoint_Launcher
       set {
         // Writes through App.appSettings rather than this, so an instance that is not the global
         // one still updates and saves the global settings.
+        // A copy first, since value may be the list that the getter returned and is cleared here.
+        value = new List<PathConv>(value);
         App.appSettings._listConverts.Clear();
         App.appSettings.slistConverts.Clear();
         foreach (PathConv pc in value) {
@@ -180,6 +182,8 @@ namespace PathUrlSharePoint_Launcher
       }
       set
       {
+        // A copy first, since value may be the list that the getter returned and is cleared here.
+        value = new List<SharePointServer>(value);
         App.appSettings._listSharePointServers.Clear();
         App.appSettings.slistSharePointServers.Clear();
         foreach (SharePointServer sp in value) {
@@ -297,6 +301,8 @@ namespace PathUrlSharePoint_Launcher
         return _listErrorDefs;
       }
       set {
+        // A copy first, since value may be the list that the getter returned and is cleared here.
+        value = new List<ErrorDef>(value);
         App.appSettings._listErrorDefs.Clear();
         App.appSettings.slistErrorDefs.Clear();
         foreach (ErrorDef def in value) {
@@ -414,6 +420,12 @@ namespace PathUrlSharePoint_Launcher
 
       iniSetting["4) Appearance", "Language", ""] = this.Language;
       #endregion 4)Appearance
+
+
+
+      #region 5)Other
+      iniSetting["5) Other", "ChangeDesktopToListView", false] = this.ChangeDesktopToListView;
+      #endregion 5)Other
 
 
 

@@ -383,7 +383,7 @@ namespace PathUrlSharePoint_Launcher
             // This always runs after the multi-screen step, so it sets the final position. The
             // working-area edge is divided by the DPI scale: at 144 DPI (1.5), a right edge of
             // 2880 becomes 1920 before the width is taken off.
-            var g = Graphics.FromHwnd(win.Handle);
+            using var g = Graphics.FromHwnd(win.Handle);
             win.Left = (int) (current_screen.WorkingArea.Right / (g.DpiX / 96.0)) - win.Width;
             win.Top = (int) (current_screen.WorkingArea.Bottom / (g.DpiY / 96.0)) - win.Height;
         }

@@ -42,7 +42,7 @@ namespace PathUrlSharePoint_Launcher
 
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
         {
-            return ((value as string).Split('\t'))[1].Trim("[]".ToCharArray());
+            return ((value as string) ?? string.Empty).SubstringAfter('\t').Trim("[]".ToCharArray());
         }
     }
 }

@@ -50,9 +50,8 @@ namespace PathUrlSharePoint_Launcher
                 return base.ConvertTo(context, culture, value, destinationType);
             }
 
-            // This reads the first generic argument before the IList check, so a value that is not
-            // a generic type throws here.
-            var typeName = value.GetType().GenericTypeArguments[0].Name;
+            // The first generic argument, where the value's type has one.
+            var typeName = value.GetType().IsGenericType ? value.GetType().GenericTypeArguments[0].Name : null;
 
             if (!(value is IList ar))
             {

@@ -86,7 +86,7 @@ namespace PathUrlSharePoint_Launcher
             }
 
             //get DPI of current monitor.
-            Graphics g = Graphics.FromHwnd(win.Handle);
+            using Graphics g = Graphics.FromHwnd(win.Handle);
             // Divides the working-area edge by the DPI scale; at 144 DPI a right edge of 2880
             // becomes 2880 / 1.5 = 1920 before the width is taken off. The form also sits above
             // the main window's minimum height.

@@ -26,4 +26,14 @@ public class SettingsGridTests
         var names = new LocalizablePropertyConverter().GetProperties(null, new PathConv(), null).Cast<PropertyDescriptor>().Select(p => p.Name);
         Assert.Equal(new[] { "Title", "Enable", "RegExp", "Source", "Destination" }, names);
     }
+
+    [Fact]
+    public void LanguageIsTakenFromTheShownOrTypedValue()
+    {
+        var converter = new LanguageConverter();
+        Assert.Equal("ja", converter.ConvertFrom("日本語\t[ja]"));
+        Assert.Equal("", converter.ConvertFrom("Auto\t"));
+        Assert.Equal("ja", converter.ConvertFrom("ja"));
+        Assert.Equal("", converter.ConvertFrom(null, null, null));
+    }
 }
