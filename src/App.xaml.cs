@@ -127,7 +127,7 @@ namespace PathUrlSharePoint_Launcher
 
             appSettings = new AppSettings();
 
-            appVerRev = appSettings.Version + "  (" + appSettings.Revison + "/" +
+            appVerRev = appSettings.Version + "  (" + appSettings.Revision + "/" +
                         File.GetLastWriteTime(Assembly.GetExecutingAssembly().Location).ToString("yyyyMMdd") + ")";
 
             appSettings.loadSettingFromExePath();

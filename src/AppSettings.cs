@@ -67,7 +67,7 @@ namespace PathUrlSharePoint_Launcher
     public string Version { get { return "v" + App.fv.ProductVersion; } }
 
     [Category("Version Info."), DisplayName("Revision"), Browsable(false)]
-    public string Revison { get { return "r" + App.fv.FileVersion.Split('.').ElementAt(2); } }
+    public string Revision { get { return "r" + App.fv.FileVersion.Split('.').ElementAt(2); } }
 
     #endregion Version Info.
 
@@ -255,7 +255,7 @@ namespace PathUrlSharePoint_Launcher
     [DefaultValue(true)]
     [TypeConverter(typeof(LocalizableBooleanConverter<DoDoNot>))]
     [Editor(typeof(CheckBoxEditor), typeof(UITypeEditor))]
-    public bool ShwoInTaskbar { get; set; }
+    public bool ShowInTaskbar { get; set; }
 
     [Category("4) Appearance")]
     [PropertyOrder(43)]
@@ -416,7 +416,7 @@ namespace PathUrlSharePoint_Launcher
 
       iniSetting["4) Appearance", "LaunchSize", 32] = (int)this.LaunchSize;
 
-      iniSetting["4) Appearance", "ShwoInTaskbar", true] = this.ShwoInTaskbar;
+      iniSetting["4) Appearance", "ShwoInTaskbar", true] = this.ShowInTaskbar;
 
       iniSetting["4) Appearance", "Language", ""] = this.Language;
       #endregion 4)Appearance
@@ -544,7 +544,7 @@ namespace PathUrlSharePoint_Launcher
 
       this.LaunchSize = iniSetting["4) Appearance", "LaunchSize", 32];
 
-      this.ShwoInTaskbar = iniSetting["4) Appearance", "ShwoInTaskbar", true];
+      this.ShowInTaskbar = iniSetting["4) Appearance", "ShwoInTaskbar", true];
 
       this.Language = iniSetting["4) Appearance", "Language", ""];
       #endregion 4)Appearance

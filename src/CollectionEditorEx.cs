@@ -323,10 +323,10 @@ namespace PathUrlSharePoint_Launcher
                 return;
             }
 
-            OnPropertyGirdValueChanged(pg, e);
+            OnPropertyGridValueChanged(pg, e);
         }
 
-        protected virtual void OnPropertyGirdValueChanged(PropertyGrid gird, PropertyValueChangedEventArgs e)
+        protected virtual void OnPropertyGridValueChanged(PropertyGrid grid, PropertyValueChangedEventArgs e)
         {
             ValidateEditValue();
         }

@@ -12,11 +12,11 @@ namespace PathUrlSharePoint_Launcher
     /// </summary>
     public class LocalizablePropertyConverter : ExpandableObjectConverter
     {
-        public class LocalazablePropertyDescriptor : PropertyDescriptor
+        public class LocalizablePropertyDescriptor : PropertyDescriptor
         {
             private readonly PropertyDescriptor original;
 
-            public LocalazablePropertyDescriptor(PropertyDescriptor original)
+            public LocalizablePropertyDescriptor(PropertyDescriptor original)
                 : base(original)
             {
                 this.original = original;
@@ -86,7 +86,7 @@ namespace PathUrlSharePoint_Launcher
             // The third argument leaves out this converter, which stops GetProperties from calling
             // itself again.
             var properties = TypeDescriptor.GetProperties(value, attributes, true)
-                .Cast<PropertyDescriptor>().Select(original => new LocalazablePropertyDescriptor(original)).ToArray();
+                .Cast<PropertyDescriptor>().Select(original => new LocalizablePropertyDescriptor(original)).ToArray();
 
             PropertyDescriptorCollection propertyDescriptorCollection =
                 new PropertyDescriptorCollection(properties);

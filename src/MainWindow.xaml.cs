@@ -86,7 +86,7 @@ namespace PathUrlSharePoint_Launcher {
 
             //button
             this.TaskbarItemInfo = new TaskbarItemInfo();
-            ShowInTaskbar = App.appSettings.ShwoInTaskbar;
+            ShowInTaskbar = App.appSettings.ShowInTaskbar;
 
             CreateLocalMessengerList();
             CreateLocalMessagingAppContextMenu();
@@ -152,7 +152,7 @@ namespace PathUrlSharePoint_Launcher {
                 notifyIcon.ShowBalloonTip(log, icon);
         }
 
-        public static void ShowExecExeptionBalloonTip(Exception ex, ToolTipIcon icon = ToolTipIcon.Error, string path = null) {
+        public static void ShowExecExceptionBalloonTip(Exception ex, ToolTipIcon icon = ToolTipIcon.Error, string path = null) {
             var log = $"0x{ex.HResult.ToString("x8")}({ex.HResult.ToString("d")})\n{ex.Message}\n<{path}>";
             notifyIcon.ShowBalloonTip(log, icon);
             writeLog(log);
@@ -900,7 +900,7 @@ namespace PathUrlSharePoint_Launcher {
                 Process.Start(psi.FileName, psi.Arguments);
             }
             catch (System.ComponentModel.Win32Exception ex) {
-                ShowExecExeptionBalloonTip(ex, ToolTipIcon.Error, target);
+                ShowExecExceptionBalloonTip(ex, ToolTipIcon.Error, target);
             }
 
             //Register JumpList
@@ -914,7 +914,7 @@ namespace PathUrlSharePoint_Launcher {
                 // Targets longer than 150 characters are not added to the jump list, and an info
                 // balloon is shown instead.
                 if (target.Length > 150) {
-                    ShowExecExeptionBalloonTip(new Exception("Path/URL is too long to register to JumpList".localized()), ToolTipIcon.Info, path);
+                    ShowExecExceptionBalloonTip(new Exception("Path/URL is too long to register to JumpList".localized()), ToolTipIcon.Info, path);
                     return;
                 }
 

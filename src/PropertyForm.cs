@@ -119,8 +119,8 @@ namespace PathUrlSharePoint_Launcher
                     // same text as new and convert it again under the new options.
                     MainWindow.cbText = string.Empty;
                     break;
-                case "ShwoInTaskbar":
-                    Application.Current.MainWindow.ShowInTaskbar = App.appSettings.ShwoInTaskbar;
+                case "ShowInTaskbar":
+                    Application.Current.MainWindow.ShowInTaskbar = App.appSettings.ShowInTaskbar;
                     break;
                 case "ChangeDesktopToListView":
                     ((App)Application.Current).ChangeDesktopToListView(App.appSettings.ChangeDesktopToListView);
