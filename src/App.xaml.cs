@@ -64,13 +64,13 @@ namespace PathUrlSharePoint_Launcher
 
         public void ChangeDesktopToListView(bool bChange)
         {
-            IntPtr themeWnd = FindWindow("Progman", "Program Manager");
-            themeWnd = GetWindow(themeWnd, GW_CHILD);
-            themeWnd = GetWindow(themeWnd, GW_CHILD);
-            if (themeWnd != IntPtr.Zero)
+            IntPtr desktopWnd = FindWindow("Progman", "Program Manager");
+            desktopWnd = GetWindow(desktopWnd, GW_CHILD);
+            desktopWnd = GetWindow(desktopWnd, GW_CHILD);
+            if (desktopWnd != IntPtr.Zero)
             {
                 // http://stackoverflow.com/questions/3413400/winapi-to-set-desktop-icons-to-list-view
-                ListView_SetView(themeWnd, bChange ? LV_VIEW.LV_VIEW_LIST : LV_VIEW.LV_VIEW_ICON);
+                ListView_SetView(desktopWnd, bChange ? LV_VIEW.LV_VIEW_LIST : LV_VIEW.LV_VIEW_ICON);
             }
         }
 

@@ -385,8 +385,8 @@ namespace PathUrlSharePoint_Launcher {
                 Top = screen.WorkingArea.Bottom - Height;
             }
 
-            IntPtr lThisPointer = new WindowInteropHelper(Application.Current.MainWindow).Handle;
-            using Graphics graph = Graphics.FromHwnd(lThisPointer);
+            IntPtr mainWindowHandle = new WindowInteropHelper(Application.Current.MainWindow).Handle;
+            using Graphics graph = Graphics.FromHwnd(mainWindowHandle);
             // Working-area coordinates are device pixels, but WPF Left/Top are 96-dpi units. For
             // example, at 144 dpi a Right of 1920 becomes 1920 / 1.5 = 1280, and the window's
             // Width is subtracted from that.
@@ -691,15 +691,14 @@ namespace PathUrlSharePoint_Launcher {
                 Function = func;
 
                 try {
-                    string startDir = null;
-                    startDir = Environment.ExpandEnvironmentVariables(@"%APPDATA%\Microsoft\Windows\Start Menu\Programs\") + name + ".lnk";
-                    if (File.Exists(startDir)) {
-                        Path = PathInfo._GetTargetPath(startDir);
+                    string shortcutPath = Environment.ExpandEnvironmentVariables(@"%APPDATA%\Microsoft\Windows\Start Menu\Programs\") + name + ".lnk";
+                    if (File.Exists(shortcutPath)) {
+                        Path = PathInfo._GetTargetPath(shortcutPath);
                     }
                     else {
-                        startDir = Environment.ExpandEnvironmentVariables(@"%ALLUSERSPROFILE%\Microsoft\Windows\Start Menu\Programs\") + name + ".lnk";
-                        if (File.Exists(startDir)) {
-                            Path = PathInfo._GetTargetPath(startDir);
+                        shortcutPath = Environment.ExpandEnvironmentVariables(@"%ALLUSERSPROFILE%\Microsoft\Windows\Start Menu\Programs\") + name + ".lnk";
+                        if (File.Exists(shortcutPath)) {
+                            Path = PathInfo._GetTargetPath(shortcutPath);
                         }
                     }
                     if (Path != null) {
@@ -1091,7 +1090,7 @@ namespace PathUrlSharePoint_Launcher {
 
             //メインボタン
             var btn = newImageTextButton(pi);
-            double hageOutWidth = 0;
+            double widthChange = 0;
 
             if (target.isShortcut || pi.isFile) {
                 if (pi.isFile) {
@@ -1107,7 +1106,7 @@ namespace PathUrlSharePoint_Launcher {
                     //リンク先を開くボタン
                     var targetFile0 = newImageButton(target, 2, 1, true);
                     var targetFile1 = newImageButton(target, 1, 1, true);
-                    hageOutWidth -= (targetFile0.Width + targetFile1.Width);
+                    widthChange -= (targetFile0.Width + targetFile1.Width);
                     sp.Children.Add(targetFile0);
                     sp.Children.Add(targetFile1);
                 }
@@ -1115,7 +1114,7 @@ namespace PathUrlSharePoint_Launcher {
                     //SharePoint??形式のパスを開くボタン
                     var spFile0 = newImageButton(pi, 2, App.appSettings.SharePoint, true);
                     var spFile1 = newImageButton(pi, 1, App.appSettings.SharePoint, true);
-                    hageOutWidth -= (spFile0.Width + spFile1.Width);
+                    widthChange -= (spFile0.Width + spFile1.Width);
 
                     sp.Children.Add(spFile0);
                     sp.Children.Add(spFile1);
@@ -1128,7 +1127,7 @@ namespace PathUrlSharePoint_Launcher {
                 if (pi.isSharePoint && App.appSettings.SharePointButtonBoth) {
                     //SharePoint??形式のパスを開くボタン
                     var spFile0 = newImageButton(pi, 2, App.appSettings.SharePoint, true);
-                    hageOutWidth -= (spFile0.Width);
+                    widthChange -= (spFile0.Width);
                     sp.Children.Add(spFile0);
                 }
             }
@@ -1136,7 +1135,7 @@ namespace PathUrlSharePoint_Launcher {
             //クリップボードに変換するボタン
             if (App.appSettings.DisplayClipboardButtonPerItem) {
                 var cb = newClipboardButton(target);
-                hageOutWidth -= (cb.Width);
+                widthChange -= (cb.Width);
                 sp.Children.Add(cb);
             }
 
@@ -1144,21 +1143,21 @@ namespace PathUrlSharePoint_Launcher {
             var textBlock = (TextBlock)((StackPanel)btn.Content).Children[1];
             Typeface typeface = FontFamily.GetTypefaces().First();
             double emSize = btn.FontSize;
-            var eyedee = pi.getExecPath(2, App.appSettings.SharePoint, false);
+            var displayPath = pi.getExecPath(2, App.appSettings.SharePoint, false);
 
             // The main button and its text shrink by the width of the side buttons added to the
             // row.
-            btn.Width += hageOutWidth;
-            textBlock.Width = textBlock.Width + hageOutWidth;
+            btn.Width += widthChange;
+            textBlock.Width = textBlock.Width + widthChange;
 
             double width = textBlock.Width - 4;
             // The path is fitted to the remaining width with an ellipsis from the start, over as
             // many lines as LaunchSize allows.
-            var predictedText = AutoEllipsis.Ellipsis.Compact(eyedee, pi.isSharePoint, width, getButtonLines(), typeface, emSize, AutoEllipsis.EllipsisFormat.Start | AutoEllipsis.EllipsisFormat.Path);
+            var predictedText = AutoEllipsis.Ellipsis.Compact(displayPath, pi.isSharePoint, width, getButtonLines(), typeface, emSize, AutoEllipsis.EllipsisFormat.Start | AutoEllipsis.EllipsisFormat.Path);
             textBlock.Text = predictedText;
 
             // In debug mode the tooltip also shows the fitted text, with line breaks drawn as ★.
-            btn.ToolTip = eyedee + (App.appSettings.Debug ? "\n=>" + predictedText.Replace("\n", "★") : string.Empty);
+            btn.ToolTip = displayPath + (App.appSettings.Debug ? "\n=>" + predictedText.Replace("\n", "★") : string.Empty);
         }
 
         private void convertClipboard(LaunchInfo li, Messenger messenger) {
@@ -1253,7 +1252,7 @@ namespace PathUrlSharePoint_Launcher {
                 clipboardWatcher.DrawClipboard += clipboardWatcher_DrawClipboard;
             }
         }
-        #region あんまb
+        #region clipboard button and jump list
         private void cbButton_Click(object sender, RoutedEventArgs e) {
             Messenger messenger = null;
             //オプションなしで

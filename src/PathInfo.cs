@@ -334,12 +334,12 @@ namespace PathUrlSharePoint_Launcher
 				var tp = sc.TargetPath;
 				var il = sc.IconLocation;
 				path = tp;
-				var iF = il.Split(',')[0];//"C:\\windows\\system32\\ieframe.dll"
+				var iconFile = il.Split(',')[0];//"C:\\windows\\system32\\ieframe.dll"
 				// Assumes the icon location contains a comma. Without one, indexing [1] throws.
-				int iI = Convert.ToInt32(il.Split(',')[1]);//"0"
-				if (!string.IsNullOrEmpty(iF)) {
+				int iconIndex = Convert.ToInt32(il.Split(',')[1]);//"0"
+				if (!string.IsNullOrEmpty(iconFile)) {
 					return Imaging.CreateBitmapSourceFromHIcon(
-						  GetIconImage(Environment.ExpandEnvironmentVariables(iF), iI, bLarge: true).Handle,
+						  GetIconImage(Environment.ExpandEnvironmentVariables(iconFile), iconIndex, bLarge: true).Handle,
 						  Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
 				} else if (!path.StartsWith("\\\\") && !File.Exists(path)) {
 					// The target may point to the 32-bit folder on a system where the program sits
@@ -811,12 +811,12 @@ namespace PathUrlSharePoint_Launcher
 
 			MatchCollection mSharePoint = null;
 
-			var tt = new List<SharePointServer>(App.appSettings.listSharePointServers);
+			var servers = new List<SharePointServer>(App.appSettings.listSharePointServers);
 			// The online entry goes into a copy, so the settings list stays as it is. The loop
 			// stops at the first server that matches, so the online entry is always tried first.
-			tt.Insert(0, SharePointServer.spServerOnline);  // オンラインを、先頭におく・・・
+			servers.Insert(0, SharePointServer.spServerOnline);  // オンラインを、先頭におく・・・
 			SharePointServer spServer = null;
-			foreach (var sv in tt) {
+			foreach (var sv in servers) {
 				var repSp = string.Format(repSharePointFormat,
 						sv.RegExp ? sv.ServerName : Regex.Replace(sv.ServerName, @"([\-.])", "\\$1"),
 						sv.getPortNumber(this.isOrgXtp ? ':' : '@'));
@@ -870,10 +870,10 @@ namespace PathUrlSharePoint_Launcher
 					bSharePointCommand = true;
 				}
 
-				string nwhash = mSharePoint[0].Groups[l - 1].Value; // SharePointのサーバ名からパスを生成
-				this.path = bSharePointCommand ? string.Empty : @"\\" + nwhash
+				string host = mSharePoint[0].Groups[l - 1].Value; // SharePointのサーバ名からパスを生成
+				this.path = bSharePointCommand ? string.Empty : @"\\" + host
 							+ spServer.getPortNumber('@') + @"\DavWWWRoot\" + cmdFilePath.Replace('/', '\\');
-				this.url = bSharePointCommand ? this.url : spServer.getXtp() + "://" + nwhash
+				this.url = bSharePointCommand ? this.url : spServer.getXtp() + "://" + host
 							+ spServer.getPortNumber(':') + @"/" + url_org.Replace('\\', '/');
 				this.succeed = true;
 				this.isSharePoint = !bSharePointCommand;
@@ -962,10 +962,10 @@ namespace PathUrlSharePoint_Launcher
 
 		//ブラウザー側ではencodeしませんが WebBrowserに渡す時に変更を加える
 		public static string EncodeSpecificChar(string url) {
-			string encodeSpace = @"!#$&'()+,;=@[]^`{}~""";
-			for (int i = 0; i < encodeSpace.Length; i++) {
-				var space = encodeSpace[i];
-				url = url.Replace(space.ToString(), HttpUtility.UrlEncode(space.ToString()));
+			string encodeChars = @"!#$&'()+,;=@[]^`{}~""";
+			for (int i = 0; i < encodeChars.Length; i++) {
+				var c = encodeChars[i];
+				url = url.Replace(c.ToString(), HttpUtility.UrlEncode(c.ToString()));
 			}
 			return url;
 		}

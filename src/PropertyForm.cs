@@ -67,7 +67,7 @@ namespace PathUrlSharePoint_Launcher
             Point cp = Cursor.Position;
 
             //Get scrren collection
-            Screen PriScreen = Screen.PrimaryScreen;
+            Screen screen = Screen.PrimaryScreen;
             // With one screen the primary screen is used as it is; the loop only picks the screen
             // under the cursor.
             if (Screen.AllScreens.Count() > 1)
@@ -77,12 +77,12 @@ namespace PathUrlSharePoint_Launcher
                     // If the cursor is on no screen's bounds, the primary screen stays selected.
                     if (DetectCollisionRectangle(sc.Bounds.Location, sc.Bounds.Size, cp))
                     {
-                        PriScreen = sc;
+                        screen = sc;
                         break;
                     }
                 }
-                win.Left = PriScreen.WorkingArea.Right - win.Width;
-                win.Top = PriScreen.WorkingArea.Bottom - win.Height;
+                win.Left = screen.WorkingArea.Right - win.Width;
+                win.Top = screen.WorkingArea.Bottom - win.Height;
             }
 
             //get DPI of current monitor.
@@ -90,8 +90,8 @@ namespace PathUrlSharePoint_Launcher
             // Divides the working-area edge by the DPI scale; at 144 DPI a right edge of 2880
             // becomes 2880 / 1.5 = 1920 before the width is taken off. The form also sits above
             // the main window's minimum height.
-            win.Left = (int)(((double)(PriScreen.WorkingArea.Right)) / (g.DpiX / 96d)) - win.Width;
-            win.Top = (int)(((double)(PriScreen.WorkingArea.Bottom)) / (g.DpiY / 96d)) - win.Height - (int)Application.Current.MainWindow.MinHeight;
+            win.Left = (int)(((double)(screen.WorkingArea.Right)) / (g.DpiX / 96d)) - win.Width;
+            win.Top = (int)(((double)(screen.WorkingArea.Bottom)) / (g.DpiY / 96d)) - win.Height - (int)Application.Current.MainWindow.MinHeight;
         }
         public void PropertyGrid_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
         {
