@@ -61,7 +61,7 @@ namespace PathUrlSharePoint_Launcher
     [Category("Version Info.")]
     [PropertyOrder(94)]
     [DisplayName("Location")]
-    public string Location { get { return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)); } }
+    public string Location { get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); } }
 
     [Category("Version Info."), DisplayName("Version"), Browsable(false)]
     public string Version { get { return "v" + App.fv.ProductVersion; } }
@@ -291,7 +291,7 @@ namespace PathUrlSharePoint_Launcher
     public int MaxObtainLength { get; set; }
 
     [Browsable(false)]
-    public List<PathUrlSharePoint_Launcher.ErrorDef> listErrorDefs
+    public List<ErrorDef> listErrorDefs
     {
       get {
         _listErrorDefs.Clear();
@@ -388,7 +388,7 @@ namespace PathUrlSharePoint_Launcher
       iniSetting["2) SharePoint Path", "SharePointClipboardBoth", true] = this.SharePointClipboardBoth;
       iniSetting["2) SharePoint Path", "SharePointButtonBoth", true] = this.SharePointButtonBoth;
 
-      iniSetting["2) SharePoint Path", "SharePoint", 1] = (int)this.SharePoint;
+      iniSetting["2) SharePoint Path", "SharePoint", 1] = this.SharePoint;
 
       // Cleared first for the same reason as the convert list section.
       iniSetting["2) SharePoint Path - listSharePointServers", null, null] = null;
@@ -414,7 +414,7 @@ namespace PathUrlSharePoint_Launcher
       #region 4)Appearance
       iniSetting["4) Appearance", "Launch", true] = this.Launch;
 
-      iniSetting["4) Appearance", "LaunchSize", 32] = (int)this.LaunchSize;
+      iniSetting["4) Appearance", "LaunchSize", 32] = this.LaunchSize;
 
       iniSetting["4) Appearance", "ShwoInTaskbar", true] = this.ShowInTaskbar;
 

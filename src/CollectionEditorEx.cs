@@ -114,13 +114,6 @@ namespace PathUrlSharePoint_Launcher
         /// </summary>
         protected virtual void OnClosing(object sender, FormClosingEventArgs e)
         {
-            var ret = new List<string>();
-            foreach (var item in _editedItems)
-            {
-                var path = item as string;
-                ret.Add(path);
-            }
-
             // getSize() returns a ref, so this assignment changes the stored setting itself.
             getSize() = _collectionForm.Size;
 
@@ -150,8 +143,7 @@ namespace PathUrlSharePoint_Launcher
             // The toolbar of the embedded property grid is hidden here.
             if (control.Name == "propertyBrowser")
             {
-                var gm = (PropertyGrid) control;
-                gm.ToolbarVisible = false;
+                ((PropertyGrid) control).ToolbarVisible = false;
             }
 
             foreach (Control child in control.Controls)
@@ -369,7 +361,7 @@ namespace PathUrlSharePoint_Launcher
             {
                 foreach (var s in Screen.AllScreens)
                 {
-                    if (DetectCollisionRectangle(s.Bounds.Location, s.Bounds.Size, pos) == true)
+                    if (DetectCollisionRectangle(s.Bounds.Location, s.Bounds.Size, pos))
                     {
                         current_screen = s;
                         break;

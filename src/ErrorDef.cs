@@ -36,7 +36,7 @@ namespace PathUrlSharePoint_Launcher
         {
             // The x8 format prints a negative long as 16 hex digits, since a long is 64 bits wide:
             // -2147467259 becomes ffffffff80004005.
-            return $"{$"{this.HResult:x8}"} : {Description}";
+            return $"{this.HResult:x8} : {Description}";
         }
         public string ToJson()
         {

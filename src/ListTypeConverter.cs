@@ -50,9 +50,6 @@ namespace PathUrlSharePoint_Launcher
                 return base.ConvertTo(context, culture, value, destinationType);
             }
 
-            // The first generic argument, where the value's type has one.
-            var typeName = value.GetType().IsGenericType ? value.GetType().GenericTypeArguments[0].Name : null;
-
             if (!(value is IList ar))
             {
                 return "-";

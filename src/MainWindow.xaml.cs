@@ -894,7 +894,7 @@ namespace PathUrlSharePoint_Launcher {
                     // what gets started.
                     psi.Arguments = psi.FileName;
                     psi.FileName = "\"" + browser.Path + "\"";
-                    target = psi.FileName + " " + psi.Arguments; ;
+                    target = psi.FileName + " " + psi.Arguments;
                 }
                 Process.Start(psi.FileName, psi.Arguments);
             }
@@ -1063,7 +1063,6 @@ namespace PathUrlSharePoint_Launcher {
                     var pi = v.Key;
                     var sp = v.Value;
 
-                    var b = pi.isExists;
                     // The existence check runs off the UI thread with a timeout, so slow network
                     // paths do not freeze the popup. The row is then rebuilt with the result.
                     await Task.Run(() => {

@@ -130,8 +130,7 @@ namespace PathUrlSharePoint_Launcher
 			// Any extension containing ".htm" (.htm, .html, .mht...) is given the default
 			// browser's path.
 			if (ext.IndexOf(".htm") >= 0) {
-				file = GetPathToDefaultBrowser();
-				return file;
+				return GetPathToDefaultBrowser();
 			}
 			var dVal = GetDefaultValueFromClassesRoot(ext);
 			// Software\\Classes\\xmlfile\\DefaultIcon
@@ -331,9 +330,8 @@ namespace PathUrlSharePoint_Launcher
 			if (".lnk" == ext) {
 				WshShell shell = new WshShell();
 				var sc = (IWshShortcut)shell.CreateShortcut(path);
-				var tp = sc.TargetPath;
 				var il = sc.IconLocation;
-				path = tp;
+				path = sc.TargetPath;
 				var iconFile = il.Split(',')[0];//"C:\\windows\\system32\\ieframe.dll"
 				// Assumes the icon location contains a comma. Without one, indexing [1] throws.
 				int iconIndex = Convert.ToInt32(il.Split(',')[1]);//"0"
@@ -466,8 +464,7 @@ namespace PathUrlSharePoint_Launcher
 				}
 				return tp;
 			} else if (".url" == ext || ".website" == ext) {
-				var ini = new IniFile(path);
-				return ini.GetValue("InternetShortcut", "URL", "");
+				return new IniFile(path).GetValue("InternetShortcut", "URL", "");
 			}
 			return path;
 
@@ -479,10 +476,9 @@ namespace PathUrlSharePoint_Launcher
 			if (".lnk" == ext) {
 				WshShell shell = new WshShell();
 				var sc = (IWshShortcut)shell.CreateShortcut(path);
-				var tp = Environment.ExpandEnvironmentVariables(sc.TargetPath);
 				var il = Environment.ExpandEnvironmentVariables(sc.IconLocation);
 
-				path = tp;
+				path = Environment.ExpandEnvironmentVariables(sc.TargetPath);
 				ext = GetLowerExtension(path);
 				if (!FileExists(path)) {
 					path = path.Replace("Program Files (x86)", "Program Files");
@@ -792,9 +788,9 @@ namespace PathUrlSharePoint_Launcher
 				this.pathAct = DecodeUrl(this.pathAct);
 			}
 			bool pathFormat = reFilePath.IsMatch(this.pathAct);
-			// "Test" has no dot, so this gives an empty extension. When the value does not end in
-			// a file-like segment, it is never treated as a shortcut.
-			string ext = GetLowerExtension("Test");
+			// When the value does not end in a file-like segment, the extension stays empty and it
+			// is never treated as a shortcut.
+			string ext = string.Empty;
 			if (pathFormat) {
 				ext = GetLowerExtension(pathAct);
 			}

@@ -90,8 +90,8 @@ namespace PathUrlSharePoint_Launcher
             // Divides the working-area edge by the DPI scale; at 144 DPI a right edge of 2880
             // becomes 2880 / 1.5 = 1920 before the width is taken off. The form also sits above
             // the main window's minimum height.
-            win.Left = (int)(((double)(screen.WorkingArea.Right)) / (g.DpiX / 96d)) - win.Width;
-            win.Top = (int)(((double)(screen.WorkingArea.Bottom)) / (g.DpiY / 96d)) - win.Height - (int)Application.Current.MainWindow.MinHeight;
+            win.Left = (int)(screen.WorkingArea.Right / (g.DpiX / 96d)) - win.Width;
+            win.Top = (int)(screen.WorkingArea.Bottom / (g.DpiY / 96d)) - win.Height - (int)Application.Current.MainWindow.MinHeight;
         }
         public void PropertyGrid_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
         {
@@ -147,7 +147,7 @@ namespace PathUrlSharePoint_Launcher
                     {
                         listConverts.Add(item);
                     }
-                    ((AppSettings)propertyGrid.SelectedObject).listConverts = App.appSettings.listConverts = listConverts as List<PathConv>;
+                    ((AppSettings)propertyGrid.SelectedObject).listConverts = App.appSettings.listConverts = listConverts;
                     propertyGrid.Refresh();
                     propertyGrid.ExpandAllGridItems();
                     break;
@@ -157,7 +157,7 @@ namespace PathUrlSharePoint_Launcher
                     {
                         listSharePointServers.Add(item);
                     }
-                    ((AppSettings)propertyGrid.SelectedObject).listSharePointServers = App.appSettings.listSharePointServers = listSharePointServers as List<SharePointServer>;
+                    ((AppSettings)propertyGrid.SelectedObject).listSharePointServers = App.appSettings.listSharePointServers = listSharePointServers;
                     propertyGrid.Refresh();
                     propertyGrid.ExpandAllGridItems();
                     break;

@@ -34,14 +34,13 @@ namespace PathUrlSharePoint_Launcher {
     /// </summary>
     protected override bool _ValidateEditValue()
     {
-      var l = _editedItems.Cast<PathConv>().ToList();
       var s1 = string.Empty;
-      foreach (var pc in l) {
+      foreach (var pc in _editedItems.Cast<PathConv>()) {
         // Entries that are not regular expressions are skipped, so an empty or unusual Source is
         // accepted for them.
         if (pc.RegExp) {
           try {
-            var regexObj = new Regex(pc.Source);
+            new Regex(pc.Source);
           } catch (System.Exception ex) when (ex is ArgumentNullException || ex is ArgumentException) {
             s1 += pc.ToString() + "\n" + ex.Message + "\n"
                  + (String.IsNullOrEmpty(pc.Source) ? "Empty String".localized() : pc.Source) + "\n";
@@ -76,12 +75,11 @@ namespace PathUrlSharePoint_Launcher {
     /// </summary>
     protected override bool _ValidateEditValue()
     {
-      var l = _editedItems.Cast<SharePointServer>().ToList();
       var s1 = string.Empty;
-      foreach (var sp in l) {
+      foreach (var sp in _editedItems.Cast<SharePointServer>()) {
         if (sp.RegExp) {
           try {
-            var regexObj = new Regex(sp.ServerName);
+            new Regex(sp.ServerName);
           } catch (System.Exception ex) when (ex is ArgumentNullException || ex is ArgumentException) {
             s1 += sp.ToString() + "\n" + ex.Message + "\n"
                  + (String.IsNullOrEmpty(sp.ServerName) ? "Empty String".localized() : sp.ServerName) + "\n";
