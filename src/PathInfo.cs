@@ -453,21 +453,7 @@ namespace PathUrlSharePoint_Launcher
 		}
 
 		public string GetTargetPath() {
-			var path = pathAct;
-			string ext = GetLowerExtension(path);
-			if (".lnk" == ext) {
-				WshShell shell = new WshShell();
-				var sc = (IWshShortcut)shell.CreateShortcut(path);
-				var tp = Environment.ExpandEnvironmentVariables(sc.TargetPath);
-				if (!FileExists(tp)) {
-					tp = tp.Replace("Program Files (x86)", "Program Files");
-				}
-				return tp;
-			} else if (".url" == ext || ".website" == ext) {
-				return new IniFile(path).GetValue("InternetShortcut", "URL", "");
-			}
-			return path;
-
+			return _GetTargetPath(pathAct);
 		}
 
 		public static string[] GetFileIconLocationFromFile(string path) {
